@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class CameraController : MonoBehaviour
+{
+
+    [SerializeField]
+    private Transform _player;
+
+    [SerializeField]
+    private Vector3 _offset = new Vector3(7f, 0f, -10f);
+
+    public void LateUpdate()
+    {
+        Vector3 pos = _player.position + _offset;
+
+        float newX = pos.x;
+
+        transform.position = new Vector3(newX, pos.y, pos.z);
+    }
+}
