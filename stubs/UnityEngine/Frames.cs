@@ -39,6 +39,7 @@ namespace UnityEngine
             Now = Count * (double)Time.fixedDeltaTime;
 
             Call("FixedUpdate");
+            Physics2D.Simulate(Time.fixedDeltaTime);
             Call("Update");
 
             foreach (var routine in _coroutines.ToList())
@@ -72,6 +73,7 @@ namespace UnityEngine
             Count = 0;
             Now = 0;
             SceneManager.Reset();
+            Physics2D.Reset();
         }
 
         internal static void DestroyLater(Object target, float t)

@@ -39,7 +39,7 @@ public class MenuAndHealthTests : SceneTest
     [Fact]
     public void DamageWaitsOutInvincibilityAndKillsOnce()
     {
-        HealthSystem health = Player();
+        HealthSystem health = Player().GetComponent<HealthSystem>();
         int deaths = 0;
         health.OnDead.AddListener(() => deaths++);
         Frames.Step();
@@ -65,7 +65,7 @@ public class MenuAndHealthTests : SceneTest
     [Fact]
     public void HealStopsAtMax()
     {
-        HealthSystem health = Player();
+        HealthSystem health = Player().GetComponent<HealthSystem>();
         Frames.Step();
         health.TakeDamage(2f);
 
@@ -78,7 +78,7 @@ public class MenuAndHealthTests : SceneTest
     [Fact]
     public void DeathRestoresFourHpAtTheLastCheckpoint()
     {
-        HealthSystem health = Player();
+        HealthSystem health = Player().GetComponent<HealthSystem>();
         new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         var controller = new GameObject("Checkpoints").AddComponent<CheckpointController>().Set("_player", health.transform);
         var checkpoint = new GameObject("Checkpoint").AddComponent<Checkpoint>();
@@ -96,7 +96,7 @@ public class MenuAndHealthTests : SceneTest
     [Fact]
     public void HudShowsSpriteAndTextPerHpAndBlinksRedAtOne()
     {
-        HealthSystem health = Player();
+        HealthSystem health = Player().GetComponent<HealthSystem>();
         var sprites = new[] { Blank(), Blank(), Blank(), Blank(), Blank() };
         var hud = new GameObject("HUD");
         var image = hud.AddComponent<Image>();
