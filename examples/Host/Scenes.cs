@@ -184,7 +184,9 @@ public static class Scenes
             audio.Set(source, player.AddComponent<AudioSource>());
         player.AddComponent<HealthSystem>().Set("_maxHP", 4f).Set("_secondsOfInvincibility", 1f).Set("_playerAudio", audio);
         player.AddComponent<SpriteRenderer>();
-        return player.AddComponent<PlayerController>().Set("_rb", body).Set("_animator", player.AddComponent<Animator>()).Set("_playerAudio", audio)
+        var animator = player.AddComponent<Animator>();
+        animator.AddEvent("isMoving", 0.3f, "PlayStepSound");
+        return player.AddComponent<PlayerController>().Set("_rb", body).Set("_animator", animator).Set("_playerAudio", audio)
             .Set("_speed", 5f).Set("_jumpForce", 14f).Set("_wallSlideTime", 1f)
             .Set("_groundLayer", (LayerMask)(1 << GroundLayer)).Set("_wallLayer", (LayerMask)(1 << WallLayer))
             .Set("_standColliderSize", new Vector2(1f, 2.8f)).Set("_standColliderOffset", new Vector2(0f, -0.1f))

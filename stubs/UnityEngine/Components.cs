@@ -61,6 +61,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private Dictionary<string, float> _parameters;
+        private List<ClipEvent> _events;
 
         private Dictionary<string, float> Parameters => _parameters ??= new Dictionary<string, float>();
 
@@ -73,6 +74,33 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => Parameters[name] = value;
 
         public float GetFloat(string name) => Parameters.TryGetValue(name, out var value) ? value : 0f;
+
+        // Событие клипа анимации: пока включён параметр, раз в period секунд скриптам объекта приходит function
+        public void AddEvent(string whileParameter, float period, string function)
+        {
+            (_events ??= new List<ClipEvent>()).Add(new ClipEvent { Parameter = whileParameter, Period = period, Function = function });
+        }
+
+        internal void Advance(float deltaTime)
+        {
+            foreach (var clipEvent in _events ?? new List<ClipEvent>())
+            {
+                clipEvent.Time = GetBool(clipEvent.Parameter) ? clipEvent.Time + deltaTime * speed : 0f;
+                if (clipEvent.Time < clipEvent.Period)
+                    continue;
+
+                clipEvent.Time -= clipEvent.Period;
+                Frames.SendToObject(gameObject, clipEvent.Function, null);
+            }
+        }
+
+        private class ClipEvent
+        {
+            public string Parameter;
+            public float Period;
+            public string Function;
+            public float Time;
+        }
     }
 
     // Беззвучный клип нужной длины

@@ -49,6 +49,9 @@ namespace UnityEngine
             }
             _coroutines.RemoveAll(r => r.IsDone);
 
+            foreach (var animator in Object.FindObjectsOfType<Animator>().Where(a => a.enabled))
+                animator.Advance(Time.deltaTime);
+
             Call("LateUpdate");
 
             foreach (var (target, time) in _destroyLater.Where(d => d.time <= Now + 1e-6).ToList())

@@ -97,7 +97,7 @@ public class MenuAndHealthTests : SceneTest
     public void HudShowsSpriteAndTextPerHpAndBlinksRedAtOne()
     {
         HealthSystem health = Player().GetComponent<HealthSystem>();
-        var sprites = new[] { Blank(), Blank(), Blank(), Blank(), Blank() };
+        var sprites = new[] { Scenes.Blank(), Scenes.Blank(), Scenes.Blank(), Scenes.Blank(), Scenes.Blank() };
         var hud = new GameObject("HUD");
         var image = hud.AddComponent<Image>();
         var bar = new GameObject("Bar").AddComponent<Image>();

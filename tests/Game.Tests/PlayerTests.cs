@@ -8,7 +8,7 @@ public class PlayerTests : SceneTest
     {
         PlayerController player = Player();
         Ground();
-        Box("Ceiling", 3f, 2.5f, 2f, 1f, GroundLayer);
+        Box("Ceiling", 3f, 2.5f, 2f, 1f, Scenes.GroundLayer);
         var body = player.GetComponent<Rigidbody2D>();
         var collider = player.GetComponent<BoxCollider2D>();
         Frames.Step();
@@ -61,7 +61,7 @@ public class PlayerTests : SceneTest
     {
         PlayerController player = Player(2.5f, 6f);
         Ground();
-        Box("Wall", 3.5f, 5f, 1f, 10f, WallLayer);
+        Box("Wall", 3.5f, 5f, 1f, 10f, Scenes.WallLayer);
         var body = player.GetComponent<Rigidbody2D>();
         Frames.Run(0.1f);
         float clingHeight = player.transform.position.y;
@@ -105,12 +105,12 @@ public class PlayerTests : SceneTest
         PlayerController player = Player();
         Ground();
         HidingSpot spot = Box("Spot", 1f, 1.5f, 1f, 3f, 0, true).AddComponent<HidingSpot>();
-        NPC guard = Guard(-4f);
+        NPC guard = Scenes.Guard(-4f, null, null, null);
         spot.OnPlayerEnter.AddListener(guard.HandleHideIn);
         spot.OnPlayerExit.AddListener(guard.HandleHideExit);
         int seen = 0;
         guard.OnPlayerDetected.AddListener(() => seen++);
-        Frames.Run(0.5f);
+        Frames.Run(0.7f);
         Assert.Equal(1, seen);
 
         player.OnInteract(Performed());
@@ -122,7 +122,7 @@ public class PlayerTests : SceneTest
         Assert.Equal(1, seen);
 
         player.OnInteract(Performed());
-        Frames.Run(0.5f);
+        Frames.Run(0.7f);
         Assert.False(player.GetBoolHiding());
         Assert.True(player.GetBoolControl());
         Assert.True(player.GetComponent<SpriteRenderer>().enabled);

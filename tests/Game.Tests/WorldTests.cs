@@ -9,7 +9,7 @@ public class WorldTests : SceneTest
     {
         HealthSystem health = Player().GetComponent<HealthSystem>();
         Ground();
-        AudioClip acid = Clip();
+        AudioClip acid = Scenes.Clip("clip");
         Box("Acid", 0f, 1f, 1f, 1f, 0, true).AddComponent<DamageSource>().Set("_damage", 1f).Set("_type", DamageSource.DamageType.Acid).Set("_acidSound", acid);
         Frames.Step();
         Assert.Equal(3f, health.GetCurrentHP());
@@ -19,7 +19,7 @@ public class WorldTests : SceneTest
         GameObject bullet = Box("Bullet", 0f, 1.5f, 0.2f, 0.2f, 0, true);
         bullet.AddComponent<Bullet>();
         bullet.AddComponent<Animator>();
-        bullet.AddComponent<DamageSource>().Set("_damage", 1f).Set("_physicalSound", Clip());
+        bullet.AddComponent<DamageSource>().Set("_damage", 1f).Set("_physicalSound", Scenes.Clip("clip"));
         Frames.Step();
         Assert.Equal(2f, health.GetCurrentHP());
         Assert.True(bullet.GetComponent<Animator>().GetBool("isHit"));
@@ -56,7 +56,7 @@ public class WorldTests : SceneTest
         GameObject zone = Box("Checkpoints", -5f, 1.5f, 200f, 10f, 0, true);
         zone.GetComponent<BoxCollider2D>().offset = new Vector2(0f, -20f);
         var controller = zone.AddComponent<CheckpointController>()
-            .Set("_checkpointUI", ui.AddComponent<CheckpointUI>().Set("_chekpointSource", sound)).Set("_player", player.transform).Set("_fallSound", Clip());
+            .Set("_checkpointUI", ui.AddComponent<CheckpointUI>().Set("_chekpointSource", sound)).Set("_player", player.transform).Set("_fallSound", Scenes.Clip("clip"));
         Box("Checkpoint", 3f, 1.5f, 1f, 3f, 0, true).AddComponent<Checkpoint>().Set("_controller", controller);
         Frames.Step();
         Assert.Equal(0f, group.alpha);
@@ -77,7 +77,7 @@ public class WorldTests : SceneTest
     [Fact]
     public void MovingPlatformGoesToBAndBackWaitingAndCarriesThePlayer()
     {
-        GameObject platform = Box("Platform", 0f, 0f, 3f, 0.5f, GroundLayer);
+        GameObject platform = Box("Platform", 0f, 0f, 3f, 0.5f, Scenes.GroundLayer);
         var pointB = new GameObject("B").transform;
         pointB.position = new Vector3(4f, 0f, 0f);
         platform.AddComponent<MovingPlatform>().Set("_pointA", new GameObject("A").transform).Set("_pointB", pointB).Set("_waitTimeAtPoints", 0.5f);
@@ -95,7 +95,7 @@ public class WorldTests : SceneTest
     [Fact]
     public void BouncePlatformThrowsThePlayerUpAtItsForce()
     {
-        Box("Bounce", 0f, 0f, 3f, 0.5f, GroundLayer).AddComponent<BouncePlatform>().Set("_bounceForce", 15f);
+        Box("Bounce", 0f, 0f, 3f, 0.5f, Scenes.GroundLayer).AddComponent<BouncePlatform>().Set("_bounceForce", 15f);
         var body = Player(0f, 3f).GetComponent<Rigidbody2D>();
         var velocities = new List<float>();
 
@@ -111,7 +111,7 @@ public class WorldTests : SceneTest
     [Fact]
     public void BreakingPlatformBreaksAfterItsTimeAndComesBack()
     {
-        GameObject platform = Box("Breaking", 0f, 0f, 3f, 0.5f, GroundLayer);
+        GameObject platform = Box("Breaking", 0f, 0f, 3f, 0.5f, Scenes.GroundLayer);
         var sprite = platform.AddComponent<SpriteRenderer>();
         platform.AddComponent<BreakingPlatform>().Set("_timeForBreak", 0.5f).Set("_timeForRecovery", 1f);
         PlayerController player = Player(0f, 1.75f);
