@@ -84,8 +84,6 @@ namespace UnityEngine
             float distance = toTarget.magnitude;
             return distance <= maxDistanceDelta || distance == 0f ? target : current + toTarget / distance * maxDistanceDelta;
         }
-
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     public struct Quaternion
@@ -198,8 +196,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         private int _mask;
-
-        public int value => _mask;
 
         public static implicit operator int(LayerMask mask) => mask._mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };

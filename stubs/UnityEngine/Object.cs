@@ -78,7 +78,7 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         private bool _activeSelf = true;
 
-        public GameObject(string name = "New Game Object")
+        public GameObject(string name)
         {
             this.name = name;
             transform = AddComponent<Transform>();
@@ -205,11 +205,7 @@ namespace UnityEngine
 
         public string tag => _gameObject.tag;
 
-        public override string name
-        {
-            get => _gameObject.name;
-            set => _gameObject.name = value;
-        }
+        public override string name => _gameObject.name;
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
