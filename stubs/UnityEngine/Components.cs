@@ -81,7 +81,10 @@ namespace UnityEngine
 
         internal void Advance(float deltaTime)
         {
-            foreach (var clipEvent in _events ?? new List<ClipEvent>())
+            if (_events == null)
+                return;
+
+            foreach (var clipEvent in _events)
             {
                 clipEvent.Time = GetBool(clipEvent.Parameter) ? clipEvent.Time + deltaTime * speed : 0f;
                 if (clipEvent.Time < clipEvent.Period)

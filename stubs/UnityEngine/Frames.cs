@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<(Object target, double time)> _destroyLater = new List<(Object, double)>();
-        private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string), (MethodInfo method, bool takesArgument)> _methods = new Dictionary<(Type, string), (MethodInfo, bool)>();
 
         internal static int Count;
         internal static double Now;
@@ -95,11 +95,14 @@ namespace UnityEngine
         internal static void Send(MonoBehaviour behaviour, string message, object argument = null)
         {
             Type type = behaviour.GetType();
-            if (!_methods.TryGetValue((type, message), out var method))
-                _methods[(type, message)] = method = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (!_methods.TryGetValue((type, message), out var found))
+            {
+                MethodInfo info = type.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                _methods[(type, message)] = found = (info, info?.GetParameters().Length > 0);
+            }
 
-            if (method != null)
-                method.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : new[] { argument }, null);
+            if (found.method != null)
+                found.method.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, found.takesArgument ? new[] { argument } : null, null);
         }
 
         // Сообщение всем скриптам объекта, как SendMessage

@@ -157,7 +157,7 @@ namespace UnityEngine
                         continue;
 
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (trigger ? Overlap(a.Box, b.Box) > 0f : Overlap(a.Box, b.Box) > -ContactDistance)
+                    if (Overlap(a.Box, b.Box) > (trigger ? 0f : -ContactDistance))
                         contacts[(a, b)] = trigger;
                 }
             }
@@ -180,19 +180,24 @@ namespace UnityEngine
             return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
         }
 
-        // Наименьшее перекрытие по осям; меньше нуля, если прямоугольники не касаются
+        // Перекрытие по каждой оси; меньше нуля, если прямоугольники не касаются
+        private static Vector2 Overlaps(Rect a, Rect b)
+        {
+            return new Vector2(Math.Min(a.xMax, b.xMax) - Math.Max(a.xMin, b.xMin), Math.Min(a.yMax, b.yMax) - Math.Max(a.yMin, b.yMin));
+        }
+
         private static float Overlap(Rect a, Rect b)
         {
-            return Math.Min(Math.Min(a.xMax, b.xMax) - Math.Max(a.xMin, b.xMin), Math.Min(a.yMax, b.yMax) - Math.Max(a.yMin, b.yMin));
+            Vector2 overlap = Overlaps(a, b);
+            return Math.Min(overlap.x, overlap.y);
         }
 
         // Нормаль от other к receiver по оси меньшего перекрытия
         private static Vector2 Normal(Rect receiver, Rect other, out float depth)
         {
-            float overlapX = Math.Min(receiver.xMax, other.xMax) - Math.Max(receiver.xMin, other.xMin);
-            float overlapY = Math.Min(receiver.yMax, other.yMax) - Math.Max(receiver.yMin, other.yMin);
-            depth = Math.Min(overlapX, overlapY);
-            return overlapX < overlapY
+            Vector2 overlap = Overlaps(receiver, other);
+            depth = Math.Min(overlap.x, overlap.y);
+            return overlap.x < overlap.y
                 ? new Vector2(receiver.center.x < other.center.x ? -1f : 1f, 0f)
                 : new Vector2(0f, receiver.center.y < other.center.y ? -1f : 1f);
         }
