@@ -27,7 +27,15 @@ public static class Program
         string line;
         while (!quit && (line = Console.ReadLine()) != null)
         {
-            Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            try
+            {
+                Execute(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+            {
+                // Значение не читается: как неизвестная команда
+                Console.WriteLine(Help);
+            }
             Print();
         }
     }
@@ -54,7 +62,7 @@ public static class Program
                 Press(performed, "OnInteract");
                 break;
             case "click" when words.Length >= 2:
-                Send(words[1], words.Skip(2).Select(w => (object)float.Parse(w)).ToArray());
+                Send(words[1], words.Skip(2).ToArray<object>());
                 Frames.Step();
                 break;
             case "wait" when words.Length == 2:
@@ -74,13 +82,15 @@ public static class Program
         Frames.Step();
     }
 
+    // Значение кнопки или слайдера приходит в типе параметра метода, как в Unity
     private static void Send(string method, params object[] arguments)
     {
         foreach (var script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(s => s.enabled))
         {
             MethodInfo info = script.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
-            if (info != null && info.GetParameters().Length == arguments.Length)
-                info.Invoke(script, arguments);
+            ParameterInfo[] parameters = info?.GetParameters();
+            if (info != null && parameters.Length == arguments.Length)
+                info.Invoke(script, arguments.Select((a, i) => a is string word ? Convert.ChangeType(word, parameters[i].ParameterType) : a).ToArray());
         }
     }
 

@@ -1,4 +1,4 @@
-// Сцены игры, собранные в коде: то, что в Unity лежит в файлах сцен. Ни картинок, ни звуков: пустые заглушки.
+// Сцены игры, собранные в коде: то, что в Unity лежит в файлах сцен. Ни картинок, ни звуков: пустые заглушки и беззвучные клипы.
 //
 // Раскладка уровней: земля на y = 0, игрок стоит на y = 1.5; x слева направо:
 //   -8       стена для прыжков от стены
@@ -15,6 +15,7 @@
 //   84       верёвка
 //   88..100  падает яд (PoisonGenerator)
 //  110       конец уровня: устройство (SpecialInteract, сцены 1 и 4) или выход (SpecialTrigger, сцены 2 и 3)
+//  113       в сценах 1 и 4 охранник концовки на y = 5; его выстрелы мимо летят к (100, 5) и (104, 8), над игроком
 //  115       стена
 // В сценах 1 и 2 после кат-сцены пули летят слева направо через экран (BulletGenerator при камере).
 using TMPro;
@@ -91,7 +92,7 @@ public static class Scenes
         var checkpointUI = new GameObject("CheckpointUI");
         checkpointUI.AddComponent<CanvasGroup>();
         var controller = zone.AddComponent<CheckpointController>().Set("_player", player.transform).Set("_fallSound", Clip("fall"))
-            .Set("_checkpointUI", checkpointUI.AddComponent<CheckpointUI>().Set("_chekpointSource", checkpointUI.AddComponent<AudioSource>()));
+            .Set("_checkpointUI", checkpointUI.AddComponent<CheckpointUI>().Set("_chekpointSource", Source(checkpointUI, "checkpoint")));
         Box("Checkpoint", 10f, 1.5f, 1f, 3f, 0, true).AddComponent<Checkpoint>().Set("_controller", controller);
 
         Box("Cheese", 5f, 0.5f, 1f, 1f, 0, true).AddComponent<HealingItem>();
@@ -100,7 +101,7 @@ public static class Scenes
 
         GameObject door = Box("Door", 20f, 1.5f, 1f, 3f, 0, true);
         door.AddComponent<Door>().Set("_interactUI", Text("DoorPrompt", "E: открыть дверь").gameObject)
-            .Set("_tpLocation", new Vector2(25f, 1.5f)).Set("_doorOpenSound", door.AddComponent<AudioSource>());
+            .Set("_tpLocation", new Vector2(25f, 1.5f)).Set("_doorOpenSound", Source(door, "door"));
 
         GameObject bullet = BulletPrefab();
         var spot = Box("HidingSpot", 30f, 1.5f, 1f, 3f, 0, true).AddComponent<HidingSpot>()
@@ -133,9 +134,9 @@ public static class Scenes
 
         GameObject end = Box("LevelEnd", 110f, 1.5f, 2f, 3f, 0, true);
         if (index == 1 || index == 4)
-            end.AddComponent<SpecialInteract>().Set("_interactUI", Text("EndPrompt", "E: взять устройство").gameObject).Set("_specialSound", end.AddComponent<AudioSource>());
+            end.AddComponent<SpecialInteract>().Set("_interactUI", Text("EndPrompt", "E: взять устройство").gameObject).Set("_specialSound", Source(end, "special"));
         else
-            end.AddComponent<SpecialTrigger>().Set("_specialSound", end.AddComponent<AudioSource>()).Set("_nextSceneName", index == 2 ? "TownLevel" : "LastLevel");
+            end.AddComponent<SpecialTrigger>().Set("_specialSound", Source(end, "special")).Set("_nextSceneName", index == 2 ? "TownLevel" : "LastLevel");
 
         Cutscene(index, hud, bullet);
     }
@@ -148,7 +149,7 @@ public static class Scenes
         var cutscene = new GameObject("CutsceneManager");
         cutscene.transform.position = new Vector3(5f, 0f, 0f);
         var manager = cutscene.AddComponent<CutsceneManager>().Set("_dialoguePanel", dialogue.gameObject).Set("_dialogueText", dialogue)
-            .Set("_UIelems", new[] { hud }).Set("_typingSound", cutscene.AddComponent<AudioSource>())
+            .Set("_UIelems", new[] { hud }).Set("_typingSound", Source(cutscene, "typing"))
             .Set("_otherSounds", new[] { Clip("device"), Clip("alarm") }).Set("_dialogueLines", Lines(_lines[index - 1]))
             .Set("_testPoint", Point("TestPoint", 3f, 1.5f).gameObject)
             .Set("_testPoints", new[] { Point("Point0", 3f, 1.5f).gameObject, Point("Point1", 6f, 1.5f).gameObject, Point("Point2", 8f, 1.5f).gameObject, Point("Point3", 10f, 1.5f).gameObject });
@@ -157,17 +158,18 @@ public static class Scenes
         {
             GameObject ded = Child(cutscene, "Ded", 2f, 1.5f).gameObject;
             ded.AddComponent<Animator>();
-            ded.AddComponent<AudioSource>();
+            Source(ded, "ded");
         }
 
         if (index == 1 || index == 4)
         {
-            GameObject npc = Point("EndNPC", 113f, 1.5f).gameObject;
-            npc.AddComponent<AudioSource>();
-            npc.SetActive(false);
+            // Охранник концовки выше устройства, его выстрелы мимо идут над игроком; в сцене 4 его никто не показывает, он там с начала
+            GameObject npc = Point("EndNPC", 113f, 5f).gameObject;
+            Source(npc, "hey");
+            npc.SetActive(index == 4);
             manager.Set("_secondaryDialogueLines", Lines(new[] { "Эй! Кто здесь?", "Держи вора!" })).Set("_endSimpleCutsceneNPC", npc)
                 .Set("_particleSystem", new GameObject("Particles").AddComponent<ParticleSystem>()).Set("_bulletPrefab", bullet).Set("_endSource", Clip("shot"))
-                .Set("_missPoints", new[] { Point("Miss0", 108f, 4f).gameObject, Point("Miss1", 111f, 5f).gameObject });
+                .Set("_missPoints", new[] { Point("Miss0", 100f, 5f).gameObject, Point("Miss1", 104f, 8f).gameObject });
         }
     }
 
@@ -181,7 +183,7 @@ public static class Scenes
         body.constraints = RigidbodyConstraints2D.FreezeRotation;
         var audio = player.AddComponent<PlayerAudio>();
         foreach (var source in new[] { "_stepSource1", "_stepSource2", "_jumpSoundSource1", "_jumpSoundSource2", "_jumpSoundSource3", "_hitSoundSource1", "_hitSoundSource2", "_hitSoundSource3" })
-            audio.Set(source, player.AddComponent<AudioSource>());
+            audio.Set(source, Source(player, source));
         player.AddComponent<HealthSystem>().Set("_maxHP", 4f).Set("_secondsOfInvincibility", 1f).Set("_playerAudio", audio);
         player.AddComponent<SpriteRenderer>();
         var animator = player.AddComponent<Animator>();
@@ -232,6 +234,14 @@ public static class Scenes
     }
 
     public static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+
+    // Источник звука с беззвучным клипом, как в файле сцены
+    public static AudioSource Source(GameObject owner, string clip)
+    {
+        var source = owner.AddComponent<AudioSource>();
+        source.clip = Clip(clip);
+        return source;
+    }
 
     public static Sprite Blank() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 

@@ -121,11 +121,15 @@ namespace UnityEngine
 
         public float volume { get; set; } = 1f;
 
-        public bool isPlaying { get; private set; }
+        private double _end;
 
+        // Без клипа источник молчит; играет, пока не кончится клип
+        public bool isPlaying => clip != null && Frames.Now < _end;
+
+        // Снова с начала клипа
         public void Play()
         {
-            isPlaying = true;
+            _end = clip != null ? Frames.Now + clip.length : 0;
         }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position)

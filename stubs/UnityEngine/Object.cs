@@ -242,13 +242,13 @@ namespace UnityEngine
         private Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
 
-        // Дочерний объект держит своё место относительно родителя (только сдвиг)
+        // Дочерний объект держит своё место относительно родителя: сдвиг, повёрнутый и масштабированный родителем
         public Vector3 localPosition { get; set; }
 
         public Vector3 position
         {
-            get => _parent is null ? localPosition : _parent.position + localPosition;
-            set => localPosition = _parent is null ? value : value - _parent.position;
+            get => _parent is null ? localPosition : _parent.position + _parent.rotation * Vector3.Scale(localPosition, _parent.localScale);
+            set => localPosition = _parent is null ? value : Vector3.Unscale(Quaternion.Inverse(_parent.rotation) * (value - _parent.position), _parent.localScale);
         }
 
         public Quaternion rotation { get; set; } = Quaternion.identity;

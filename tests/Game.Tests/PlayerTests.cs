@@ -82,7 +82,7 @@ public class PlayerTests : SceneTest
     {
         PlayerController player = Player();
         var prompt = new GameObject("Prompt");
-        var sound = prompt.AddComponent<AudioSource>();
+        var sound = Scenes.Source(prompt, "door");
         var opened = new UnityEngine.Events.UnityEvent();
         bool wasOpened = false;
         opened.AddListener(() => wasOpened = true);

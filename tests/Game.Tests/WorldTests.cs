@@ -52,7 +52,7 @@ public class WorldTests : SceneTest
         new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         var ui = new GameObject("CheckpointUI");
         var group = ui.AddComponent<CanvasGroup>();
-        var sound = ui.AddComponent<AudioSource>();
+        var sound = Scenes.Source(ui, "checkpoint");
         GameObject zone = Box("Checkpoints", -5f, 1.5f, 200f, 10f, 0, true);
         zone.GetComponent<BoxCollider2D>().offset = new Vector2(0f, -20f);
         var controller = zone.AddComponent<CheckpointController>()
