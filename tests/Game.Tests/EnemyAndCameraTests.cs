@@ -39,6 +39,7 @@ public class EnemyAndCameraTests : SceneTest
         Assert.Equal(0, seen);
         Frames.Run(0.2f);
         Assert.Equal(1, seen);
+        Assert.Single(Object.FindObjectsOfType<Bullet>());
 
         Frames.Run(0.5f);
         Assert.Equal(3f, player.GetComponent<HealthSystem>().GetCurrentHP());

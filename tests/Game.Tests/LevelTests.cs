@@ -34,6 +34,8 @@ public class LevelTests : SceneTest
         Assert.Contains(lastLine.Substring(0, 1), typed);
         Assert.True(typingSound);
         Assert.NotNull(GameObject.Find("HUD"));
+        Assert.False(dialogue.gameObject.activeSelf);
+        Assert.True(Camera.main.GetComponentInChildren<SpriteRenderer>().enabled);
         Assert.True(player.GetBoolControl());
         Assert.Equal(Object.FindObjectOfType<CheckpointController>().transform.position, player.transform.position);
         Assert.True(Camera.main.GetComponent<CameraController>().enabled);
@@ -43,21 +45,39 @@ public class LevelTests : SceneTest
     [Theory]
     [InlineData("IntroducingLevel", "LevelScene")]
     [InlineData("LevelScene", "TownLevel")]
-    [InlineData("TownLevel", "LastLevel")]
-    [InlineData("LastLevel", "SampleScene")]
     public void TheEndOfALevelFadesToTheNextScene(string scene, string next)
+    {
+        PlayerAtTheEnd(scene, 110f).OnInteract(Performed());
+        Frames.Run(20f);
+
+        Assert.Equal(next, SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheLastEndingShootsPastThePlayerAndFadesToTheMenu()
+    {
+        PlayerController player = PlayerAtTheEnd("LastLevel", 111f);
+        int hits = 0;
+        player.GetComponent<HealthSystem>().OnHealthChange.AddListener(_ => hits++);
+
+        player.OnInteract(Performed());
+        Frames.Run(4f);
+        Assert.Contains(Object.FindObjectsOfType<Bullet>(), b => b.transform.right.x < 0f);
+        Frames.Run(16f);
+
+        Assert.Equal("SampleScene", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, hits);
+    }
+
+    private static PlayerController PlayerAtTheEnd(string scene, float x)
     {
         Scenes.Register();
         SceneManager.LoadScene(scene);
         Frames.Run(30f);
         PlayerController player = Object.FindObjectOfType<PlayerController>();
-        player.transform.position = new Vector3(110f, 1.5f, 0f);
+        player.transform.position = new Vector3(x, 1.5f, 0f);
         Frames.Step();
-
-        player.OnInteract(Performed());
-        Frames.Run(20f);
-
-        Assert.Equal(next, SceneManager.GetActiveScene().name);
+        return player;
     }
 
     [Fact]

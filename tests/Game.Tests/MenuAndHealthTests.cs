@@ -106,7 +106,10 @@ public class MenuAndHealthTests : SceneTest
             .Set("_hp0Sprite", sprites[0]).Set("_hp1Sprite", sprites[1]).Set("_hp2Sprite", sprites[2]).Set("_hp3Sprite", sprites[3]).Set("_hp4Sprite", sprites[4]);
         Frames.Step();
 
-        foreach (int hp in new[] { 4, 3, 2, 0 })
+        health.TakeDamage(1f);
+        Assert.Same(sprites[3], image.sprite);
+        Assert.Equal("3", text.text);
+        foreach (int hp in new[] { 4, 2, 0 })
         {
             health.SetCurrentHP(hp);
             Assert.Same(sprites[hp], image.sprite);

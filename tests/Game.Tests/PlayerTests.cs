@@ -100,12 +100,12 @@ public class PlayerTests : SceneTest
     }
 
     [Fact]
-    public void HidingTurnsThePlayerOffAndBlindsTheGuardUntilHeComesOut()
+    public void HidingTurnsThePlayerOffAndBlindsTheGuardWhoPatrolsOnUntilHeComesOut()
     {
         PlayerController player = Player();
         Ground();
         HidingSpot spot = Box("Spot", 1f, 1.5f, 1f, 3f, 0, true).AddComponent<HidingSpot>();
-        NPC guard = Scenes.Guard(-4f, null, null, null);
+        NPC guard = Scenes.Guard(-4f, Scenes.Point("A", -1f, 1.5f), Scenes.Point("B", -6f, 1.5f), null);
         spot.OnPlayerEnter.AddListener(guard.HandleHideIn);
         spot.OnPlayerExit.AddListener(guard.HandleHideExit);
         int seen = 0;
@@ -120,6 +120,7 @@ public class PlayerTests : SceneTest
         Assert.False(player.GetComponent<SpriteRenderer>().enabled);
         Assert.False(player.GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(1, seen);
+        Assert.True(guard.transform.position.x > -1.5f);
 
         player.OnInteract(Performed());
         Frames.Run(0.7f);

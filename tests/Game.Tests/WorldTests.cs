@@ -147,6 +147,11 @@ public class WorldTests : SceneTest
         Assert.InRange(player.transform.position.y, 1.5f, 3f);
 
         rope.OnClimbJump(Performed());
+        Frames.Step();
+        Assert.True(player.GetComponent<Rigidbody2D>().linearVelocity.y > 1f);
+        player.OnMove(Performed(new Vector2(1f, 0f)));
+        Frames.Run(0.5f);
+        Assert.True(player.transform.position.x > 1f);
         Assert.True(player.GetBoolControl());
     }
 }
