@@ -89,7 +89,7 @@ public static class Program
         {
             MethodInfo info = script.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
             ParameterInfo[] parameters = info?.GetParameters();
-            if (info != null && parameters.Length == arguments.Length)
+            if (parameters?.Length == arguments.Length)
                 info.Invoke(script, arguments.Select((a, i) => a is string word ? Convert.ChangeType(word, parameters[i].ParameterType) : a).ToArray());
         }
     }
