@@ -71,7 +71,7 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => Parameters[name] = value;
 
-        public float GetFloat(string name) => Parameters.TryGetValue(name, out var value) ? value : 0f;
+        internal float GetFloat(string name) => Parameters.TryGetValue(name, out var value) ? value : 0f;
 
         // Событие клипа анимации: пока включён параметр, раз в period секунд скриптам объекта приходит function
         public void AddEvent(string whileParameter, float period, string function)
@@ -107,7 +107,7 @@ namespace UnityEngine
     // Беззвучный клип нужной длины
     public class AudioClip : Object
     {
-        public float length { get; private set; }
+        internal float length { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {

@@ -78,7 +78,7 @@ namespace UnityEngine
 
         private static Dictionary<(Collider2D, Collider2D), bool> _contacts = new Dictionary<(Collider2D, Collider2D), bool>();
 
-        public static Vector2 gravity { get; } = new Vector2(0f, -9.81f);
+        internal static Vector2 gravity { get; } = new Vector2(0f, -9.81f);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {

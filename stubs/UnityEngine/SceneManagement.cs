@@ -38,12 +38,14 @@ namespace UnityEngine.SceneManagement
             if (_pending == null)
                 return;
 
-            int index = BuildSettings.Scenes.FindIndex(s => s.name == _pending);
-            if (index < 0)
-                Debug.Log($"Scene '{_pending}' couldn't be loaded because it has not been added to the build settings");
+            string name = _pending;
             _pending = null;
+            int index = BuildSettings.Scenes.FindIndex(s => s.name == name);
             if (index < 0)
+            {
+                Debug.Log($"Scene '{name}' couldn't be loaded because it has not been added to the build settings");
                 return;
+            }
 
             Frames.Objects.ToList().ForEach(o => o.DestroyNow());
             _activeScene = new Scene { name = BuildSettings.Scenes[index].name, buildIndex = index };
