@@ -76,14 +76,18 @@ public class MenuAndHealthTests : SceneTest
     }
 
     [Fact]
-    public void DeathRestoresFourHpAtTheLastCheckpoint()
+    public void DeathRestoresFourHpAtTheStartThenAtTheLastCheckpoint()
     {
-        HealthSystem health = Player().GetComponent<HealthSystem>();
+        HealthSystem health = Player(3f).GetComponent<HealthSystem>();
         new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         var controller = new GameObject("Checkpoints").AddComponent<CheckpointController>().Set("_player", health.transform);
         var checkpoint = new GameObject("Checkpoint").AddComponent<Checkpoint>();
         checkpoint.transform.position = new Vector3(10f, 2f, 0f);
         Frames.Step();
+        health.TakeDamage(4f);
+        Assert.Equal(0f, health.transform.position.x);
+
+        Frames.Run(1.1f);
         controller.OnCheckpointReached(checkpoint);
 
         health.TakeDamage(4f);

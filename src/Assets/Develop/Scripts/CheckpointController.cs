@@ -58,8 +58,9 @@ public class CheckpointController : MonoBehaviour
         if (type == 0)
         {
             if (_lastReached == null)
-                return;
-            position = _lastReached.transform.position;
+                position = _startPosition;
+            else
+                position = _lastReached.transform.position;
         }
         else
         {
