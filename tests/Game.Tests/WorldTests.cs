@@ -146,12 +146,21 @@ public class WorldTests : SceneTest
         Frames.Run(0.5f);
         Assert.InRange(player.transform.position.y, 1.5f, 3f);
 
+        rope.OnClimbMove(Performed(new Vector2(-1f, 1f)));
         rope.OnClimbJump(Performed());
+        Assert.Equal(-3f, player.GetComponent<Rigidbody2D>().linearVelocity.x);
         Frames.Step();
         Assert.True(player.GetComponent<Rigidbody2D>().linearVelocity.y > 1f);
         player.OnMove(Performed(new Vector2(1f, 0f)));
         Frames.Run(0.5f);
         Assert.True(player.transform.position.x > 1f);
         Assert.True(player.GetBoolControl());
+
+        // Отпустил вверх вне верёвки и вернулся на неё: сам не лезет
+        rope.OnClimbMove(Performed(Vector2.zero));
+        player.OnMove(Performed(new Vector2(-1f, 0f)));
+        Frames.Run(1f);
+        Assert.False(player.GetBoolControl());
+        Assert.True(player.transform.position.y < 2f);
     }
 }

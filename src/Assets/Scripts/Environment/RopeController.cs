@@ -19,6 +19,7 @@ public class RopeController : MonoBehaviour
     private Vector2 _bottomPoint;
 
     private float _vertical;
+    private float _horizontal;
     private float _lastSide = -1f;
 
     private bool _isInControl;
@@ -47,12 +48,13 @@ public class RopeController : MonoBehaviour
     {
         if (!_isInControl) return;
         _vertical = context.action.ReadValue<Vector2>().y;
+        _horizontal = context.action.ReadValue<Vector2>().x;
     }
 
     public void OnClimbJump(InputAction.CallbackContext context)
     {
         if (context.canceled) return;
-        _lastSide = _vertical;
+        if (_horizontal != 0) _lastSide = Mathf.Sign(_horizontal);
         if (!_isInControl) return;
         _rb.linearVelocity = new Vector2(_lastSide * _climbSpeed, Vector2.up.y * _climbSpeed);
         _isInControl = false;
@@ -65,6 +67,7 @@ public class RopeController : MonoBehaviour
         if (other.TryGetComponent<PlayerController>(out PlayerController controller))
         {
             controller.ChangeControl(false);
+            _vertical = 0f;
             _isInControl = true;
             _rbAnimator.SetBool("isOnRope", _isInControl);
         }
