@@ -41,10 +41,13 @@ public class MenuAndHealthTests : SceneTest
     {
         HealthSystem health = Player().GetComponent<HealthSystem>();
         int deaths = 0;
+        float reported = 0f;
         health.OnDead.AddListener(() => deaths++);
+        health.OnHealthChange.AddListener(hp => reported = hp);
         Frames.Step();
 
         health.TakeDamage(1f);
+        Assert.Equal(3f, reported);
         Assert.Single(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
         health.TakeDamage(1f);
         Assert.Equal(3f, health.GetCurrentHP());

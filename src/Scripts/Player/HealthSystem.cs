@@ -50,7 +50,7 @@ public class HealthSystem : MonoBehaviour
         {
             if (!IsDead)
             {
-                OnHealthChange?.Invoke(damage);
+                OnHealthChange?.Invoke(_currentHP);
                 StartCoroutine(InvincibilityCoroutine());
             }
         }
