@@ -67,7 +67,7 @@ public class BulletGenerator : MonoBehaviour
         // Рассчитываем позицию с учетом смещений
         _offsetY = Random.Range(-2, 2);
         Vector3 spawnPos = new Vector3(
-            _startTransform.position.x - _offsetX - 0f,
+            _startTransform.position.x - _offsetX,
             _startTransform.position.y + _offsetY,
             0f
         );
