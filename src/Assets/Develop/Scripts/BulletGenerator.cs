@@ -73,7 +73,7 @@ public class BulletGenerator : MonoBehaviour
         );
 
         // Создаем пулю нужной скорости
-        GameObject bullet = Instantiate(_bulletPrefab,spawnPos, Quaternion.Euler(0, 0, 0));
+        GameObject bullet = Instantiate(_bulletPrefab,spawnPos, Quaternion.identity);
         Bullet bulletComponent = bullet.GetComponent<Bullet>();
         if (bulletComponent != null)
         {

@@ -250,7 +250,7 @@ public class PlayerController : MonoBehaviour
             {
                 _rb.transform.position = _wallVector;
                 _wallSlideTimer -= Time.fixedDeltaTime;
-                _rb.linearVelocity = new Vector2(0, 0);
+                _rb.linearVelocity = Vector2.zero;
             }
             else
             {
