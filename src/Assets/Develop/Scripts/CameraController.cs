@@ -11,10 +11,6 @@ public class CameraController : MonoBehaviour
 
     public void LateUpdate()
     {
-        Vector3 pos = _player.position + _offset;
-
-        float newX = pos.x;
-
-        transform.position = new Vector3(newX, pos.y, pos.z);
+        transform.position = _player.position + _offset;
     }
 }
