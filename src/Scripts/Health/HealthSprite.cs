@@ -26,7 +26,7 @@ public class HealthSprite : MonoBehaviour
         UpdateSprite();
     }
 
-    private void OnHealthChanged(float damage)
+    private void OnHealthChanged(float currentHP)
     {
         UpdateSprite();
         UpdateText();
