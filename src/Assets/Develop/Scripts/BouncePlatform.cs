@@ -21,11 +21,8 @@ public class BouncePlatform : MonoBehaviour
             Vector2 velocity = playerRb.linearVelocity;
             float horizontalVelocity = _preserveHorizontalMomentum ? velocity.x : 0f;
 
-            // Применяем отскок вверх
-            float verticalVelocity = _bounceForce;
-
             // Устанавливаем новую скорость
-            playerRb.linearVelocity = new Vector2(horizontalVelocity, verticalVelocity);
+            playerRb.linearVelocity = new Vector2(horizontalVelocity, _bounceForce);
         }
     }
 }
