@@ -23,11 +23,10 @@ public class ParallaxBackground : MonoBehaviour
         if (_renderer == null || _player == null) return;
 
         bool isPlayerMoving = Mathf.Abs(_player.GetComponent<Rigidbody2D>().linearVelocity.x) > 0.1f;
-        float deltaTime = Time.deltaTime;
 
         if (_moveWithPlayer && isPlayerMoving || !_moveWithPlayer)
         {
-            _offsetX += _scrollSpeed * deltaTime * Mathf.Sign(_player.GetComponent<Rigidbody2D>().linearVelocity.x);
+            _offsetX += _scrollSpeed * Time.deltaTime * Mathf.Sign(_player.GetComponent<Rigidbody2D>().linearVelocity.x);
         }
 
         _renderer.material.SetTextureOffset("_MainTex", new Vector2(_offsetX, 0));
