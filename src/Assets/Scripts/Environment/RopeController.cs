@@ -56,7 +56,7 @@ public class RopeController : MonoBehaviour
         if (context.canceled) return;
         if (_horizontal != 0) _lastSide = Mathf.Sign(_horizontal);
         if (!_isInControl) return;
-        _rb.linearVelocity = new Vector2(_lastSide * _climbSpeed, Vector2.up.y * _climbSpeed);
+        _rb.linearVelocity = new Vector2(_lastSide * _climbSpeed, _climbSpeed);
         _isInControl = false;
         _playerController.ChangeControl(true);
         _rbAnimator.SetBool("isOnRope", _isInControl);
