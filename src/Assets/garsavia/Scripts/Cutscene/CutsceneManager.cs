@@ -133,8 +133,6 @@ public class CutsceneManager : MonoBehaviour
         }
         _dialoguePanel.SetActive(false);
         
-        playerAnimator = player.GetComponent<Animator>();
-        
         playerAnimator.SetBool("isMoving", true);
         yield return StartCoroutine(MovePlayerTo(player.transform, points[1].transform.position, 2f));
         playerAnimator.SetBool("isMoving", false);
