@@ -268,8 +268,7 @@ public class PlayerController : MonoBehaviour
         if (_jumpRequested)
         {
             // Обычный прыжок
-            float currentHorizontalVelocity = _rb.linearVelocityX;
-            _rb.linearVelocity = new Vector2(currentHorizontalVelocity, _jumpForce);
+            _rb.linearVelocity = new Vector2(_rb.linearVelocityX, _jumpForce);
             _jumpRequested = false;
 
             _playerAudio.PlayJumpSound();
