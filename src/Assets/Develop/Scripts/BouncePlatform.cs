@@ -18,8 +18,7 @@ public class BouncePlatform : MonoBehaviour
         if (player != null && playerRb != null)
         {
             // Сохраняем горизонтальную скорость
-            Vector2 velocity = playerRb.linearVelocity;
-            float horizontalVelocity = _preserveHorizontalMomentum ? velocity.x : 0f;
+            float horizontalVelocity = _preserveHorizontalMomentum ? playerRb.linearVelocityX : 0f;
 
             // Устанавливаем новую скорость
             playerRb.linearVelocity = new Vector2(horizontalVelocity, _bounceForce);
