@@ -344,8 +344,7 @@ public class CutsceneManager : MonoBehaviour
 
     private IEnumerator RunEndSimpleCutscene(DialogueLine[] lines)
     {
-        Scene scene = SceneManager.GetActiveScene();
-        switch (scene.buildIndex)
+        switch (SceneManager.GetActiveScene().buildIndex)
         {
             case 1:
             {
