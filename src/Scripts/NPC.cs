@@ -52,7 +52,7 @@ public class NPC : MonoBehaviour
         _animator = GetComponent<Animator>();
         
         if (_pointA != null) _targetPoint = _pointA;
-        _nextFireTime = Time.time + _fireRate;
+        _nextFireTime = Time.time + 1f / _fireRate;
     }
     
     void FixedUpdate()

@@ -46,6 +46,16 @@ public class EnemyAndCameraTests : SceneTest
     }
 
     [Fact]
+    public void GuardWaitsOneIntervalOfItsFireRateBeforeTheFirstShot()
+    {
+        Ground();
+        Player(4f);
+        Scenes.Guard(0f, null, null, Scenes.BulletPrefab()).Set("_fireRate", 4f);
+        Frames.Run(0.6f);
+        Assert.Single(Object.FindObjectsOfType<Bullet>());
+    }
+
+    [Fact]
     public void GeneratorsFireOnceEnabledAndTheirShotsGoWhenThePlayerDies()
     {
         Ground();
