@@ -79,7 +79,7 @@ public class EnemyAndCameraTests : SceneTest
         Frames.Run(1.1f);
         Bullet shot = Object.FindObjectsOfType<Bullet>().Single(b => b.transform.right.x > 0.9f);
         Assert.InRange(shot.transform.position.x, 4f, 6.5f);
-        Assert.InRange(shot.transform.position.y, -0.5f, 2.5f);
+        Assert.InRange(shot.transform.position.y, -0.5f, 3.5f);
         Frames.Run(2f);
         Assert.Single(Object.FindObjectsOfType<Bullet>(), b => b.transform.right.x > 0.9f);
         Frames.Run(1.1f);
@@ -87,6 +87,15 @@ public class EnemyAndCameraTests : SceneTest
 
         player.GetComponent<HealthSystem>().TakeDamage(4f);
         Assert.Empty(Object.FindObjectsOfType<Bullet>());
+    }
+
+    [Fact]
+    public void GeneratorShotsReachTheTopOfTheirSpread()
+    {
+        Transform start = Scenes.Point("BulletGenerator", 30f, 1.5f);
+        start.gameObject.AddComponent<BulletGenerator>().Set("_reloadTime", 0.02f).Set("_warningDuration", 0f).Set("_bulletPrefab", Scenes.BulletPrefab()).Set("_startTransform", start);
+        Frames.Run(2f);
+        Assert.Contains(Object.FindObjectsOfType<Bullet>(), b => b.transform.position.y > 2.5f);
     }
 
     [Fact]

@@ -65,7 +65,7 @@ public class BulletGenerator : MonoBehaviour
     void FireBullet()
     {
         // Рассчитываем позицию с учетом смещений
-        _offsetY = Random.Range(-2, 2);
+        _offsetY = Random.Range(-2f, 2f);
         Vector3 spawnPos = new Vector3(
             _startTransform.position.x - _offsetX,
             _startTransform.position.y + _offsetY,
