@@ -100,4 +100,21 @@ public class LevelTests : SceneTest
         player.GetComponent<HealthSystem>().TakeDamage(1f);
         Assert.Contains(sources.Skip(5), s => s.isPlaying);
     }
+
+    [Fact]
+    public void JumpAndHitSoundsAreEachPickedAThirdOfTheTime()
+    {
+        PlayerAudio audio = Player().GetComponent<PlayerAudio>();
+        AudioSource[] sources = Object.FindObjectsOfType<AudioSource>();
+        int[] played = new int[sources.Length];
+        for (int i = 0; i < 300; i++)
+        {
+            audio.PlayJumpSound();
+            audio.PlayHitSound();
+            for (int s = 0; s < sources.Length; s++)
+                played[s] += sources[s].isPlaying ? 1 : 0;
+            Frames.Run(1.1f);
+        }
+        Assert.All(played.Skip(2), count => Assert.InRange(count, 60, 140));
+    }
 }

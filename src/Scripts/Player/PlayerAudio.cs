@@ -40,13 +40,13 @@ public class PlayerAudio : MonoBehaviour
     /// </summary>
     public void PlayJumpSound()
     {
-        if (Random.value > 0.33f)
+        if (Random.value > 0.66f)
         {
             _jumpSoundSource1.Play();
             return;
         }
 
-        if (Random.value > 0.66f)
+        if (Random.value > 0.5f)
         {
             _jumpSoundSource2.Play();
             return;
@@ -60,13 +60,13 @@ public class PlayerAudio : MonoBehaviour
     /// </summary>
     public void PlayHitSound()
     {
-        if (Random.value > 0.33f)
+        if (Random.value > 0.66f)
         {
             _hitSoundSource1.Play();
             return;
         }
 
-        if (Random.value > 0.66f)
+        if (Random.value > 0.5f)
         {
             _hitSoundSource2.Play();
             return;
